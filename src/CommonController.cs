@@ -675,12 +675,12 @@ namespace CTV.caldaria.com.Controllers
             if (string.IsNullOrEmpty(fullname))
             {
                 registerCheck = "-3";
-                returnString.Append(registerCheck);
+                return registerCheck;
             }
             else if (string.IsNullOrEmpty(password))
             {
                 registerCheck = "-2";
-                returnString.Append(registerCheck);
+                return registerCheck;
             }
             else
             {
