@@ -1,0 +1,1 @@
+<%@ Application Inherits="CTV.caldaria.com.MvcApplication" Language="C#" %>
