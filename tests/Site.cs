@@ -64,6 +64,23 @@ namespace Back.Tests
             return site;
         }
 
+        // A 600 x 450 JPEG, from the thumbnails of the YouTube stand-in
+        public static readonly byte[] Jpeg = new HttpClient().GetByteArrayAsync(Root + "/YouTube/Thumbnail/Back0000001?width=600").GetAwaiter().GetResult();
+
+        public static MultipartFormDataContent Multipart(string[] fields, params string[] images)
+        {
+            MultipartFormDataContent content = new MultipartFormDataContent();
+            for (int i = 0; i < fields.Length; i += 2)
+            {
+                content.Add(new StringContent(fields[i + 1]), fields[i]);
+            }
+            for (int i = 0; i < images.Length; i += 2)
+            {
+                content.Add(new ByteArrayContent(Jpeg), images[i], images[i + 1]);
+            }
+            return content;
+        }
+
         public Reply Get(string path, string referrer = null)
         {
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, path);
