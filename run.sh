@@ -8,9 +8,10 @@ packages="mono-complete libmono-microsoft-web-infrastructure1.0-cil mono-fastcgi
 dpkg -s $packages >/dev/null 2>&1 || { apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y $packages; }
 
 # jQuery from npm, and a throwaway calendar key (the deployment supplies its own), both untracked
+mkdir -p obj src/Scripts
 if [ ! -f src/Scripts/jquery.min.js ]; then
     npm install --no-save --prefix obj/npm jquery@3.7.1
-    mkdir -p src/Scripts && cp obj/npm/node_modules/jquery/dist/jquery.min.js src/Scripts/
+    cp obj/npm/node_modules/jquery/dist/jquery.min.js src/Scripts/
 fi
 if [ ! -f src/Scripts/MyGA-privatekey.p12 ]; then
     openssl req -x509 -newkey rsa:2048 -nodes -subj /CN=ctv-calendar -days 3650 -keyout obj/key.pem -out obj/cert.pem
