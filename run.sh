@@ -21,6 +21,7 @@ dotnet build Back.csproj -c Release
 
 mkdir -p obj/nginx
 cat > obj/nginx/nginx.conf <<CONF
+user root;
 pid $here/obj/nginx/nginx.pid;
 error_log $here/obj/nginx/error.log;
 events {}
