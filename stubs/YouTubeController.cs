@@ -37,9 +37,10 @@ namespace Stubs
                 return HttpNotFound();
             }
             using (Bitmap bmp = new Bitmap(width, width * 3 / 4))
+            using (Graphics graphics = Graphics.FromImage(bmp))
             using (MemoryStream stream = new MemoryStream())
             {
-                Graphics.FromImage(bmp).Clear(Color.White);
+                graphics.Clear(Color.White);
                 bmp.Save(stream, ImageFormat.Jpeg);
                 return File(stream.ToArray(), "image/jpeg");
             }
