@@ -18,6 +18,8 @@ if [ ! -f src/Scripts/MyGA-privatekey.p12 ]; then
     openssl pkcs12 -export -legacy -in obj/cert.pem -inkey obj/key.pem -out src/Scripts/MyGA-privatekey.p12 -passout pass:YOUR_KEY_FILE_PASSWORD
 fi
 dotnet build Back.csproj -c Release
+# The site keeps its data in memory: the images of an earlier run belong to nothing
+rm -rf /var/tmp/back-uploads src/uploadify
 
 mkdir -p obj/nginx
 cat > obj/nginx/nginx.conf <<CONF
