@@ -1197,7 +1197,7 @@ namespace CTV.caldaria.com.Controllers
 
                 try
                 {
-                    string path_small = path.Substring(0, path.LastIndexOf('.')) + "-s" + path.Substring(path.LastIndexOf('.'), 4);
+                    string path_small = path.Substring(0, path.LastIndexOf('.')) + "-s" + path.Substring(path.LastIndexOf('.'));
 
                     if (System.IO.File.Exists(path_small))
                     {
@@ -1429,7 +1429,7 @@ namespace CTV.caldaria.com.Controllers
 
                         try
                         {
-                            string path_small = path.Substring(0, path.LastIndexOf('.')) + "-s" + path.Substring(path.LastIndexOf('.'), 4);
+                            string path_small = path.Substring(0, path.LastIndexOf('.')) + "-s" + path.Substring(path.LastIndexOf('.'));
 
                             if (System.IO.File.Exists(path_small))
                             {

@@ -48,11 +48,11 @@ namespace Back.Tests
         public void SavesThumbnailAndItsSmallCopy()
         {
             string key = Guid.NewGuid().ToString("N");
-            int id = Save(key, "https://example.com/c", "Ảnh riêng", image: "anh dep.jpg");
+            int id = Save(key, "https://example.com/c", "Ảnh riêng", image: "anh dep.jpeg");
             string folder = UploadPath + "\\video\\" + id + "\\";
-            Assert.Equal(600, JpegWidth(File.ReadAllBytes(folder + "anh-dep.jpg")));
-            Assert.Equal(300, JpegWidth(File.ReadAllBytes(folder + "anh-dep-s.jpg")));
-            Assert.Contains("<td>anh-dep.jpg</td>", site.Get("/Common/Video?strkw=" + key).Body);
+            Assert.Equal(600, JpegWidth(File.ReadAllBytes(folder + "anh-dep.jpeg")));
+            Assert.Equal(300, JpegWidth(File.ReadAllBytes(folder + "anh-dep-s.jpeg")));
+            Assert.Contains("<td>anh-dep.jpeg</td>", site.Get("/Common/Video?strkw=" + key).Body);
         }
 
         [Fact]
