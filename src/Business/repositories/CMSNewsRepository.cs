@@ -27,13 +27,11 @@ namespace cms.business.repositories
         public int InsertNewsCMS(NewsBO news, int[] categoryIds, int[] relatedNewsIds)
         {
             news.Status = (int)NEWS_STATUS.Processing;
-            news.CategoryID = categoryIds != null && categoryIds.Length > 0 ? categoryIds[0] : 0;
             return service.InsertNews(news, categoryIds, relatedNewsIds);
         }
 
         public bool UpdateNewsCMS(NewsBO news, int[] categoryIds, int[] relatedNewsIds)
         {
-            news.CategoryID = categoryIds != null && categoryIds.Length > 0 ? categoryIds[0] : 0;
             return service.UpdateNews(news, categoryIds, relatedNewsIds);
         }
 
