@@ -192,6 +192,10 @@ namespace CTV.caldaria.com.Controllers
             {
                 if (MemberHelper.Current.UserLogedIn != null)
                 {
+                    if (!MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
+                    {
+                        return RedirectToAction("Message");
+                    }
                     try
                     {
                         CRMCUSTOMER CurCustomer = MemberHelper.Current.UserLogedIn;
@@ -204,6 +208,10 @@ namespace CTV.caldaria.com.Controllers
                         if (NewsID > 0)
                         {
                             News = CMSNewsRepository.Current.LoadInfo(NewsID);
+                            if (News.SiteID != OrderType)
+                            {
+                                return RedirectToAction("New", "Common", new { id = NewsID });
+                            }
                         }
                         else
                         {

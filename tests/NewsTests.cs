@@ -63,6 +63,8 @@ namespace Back.Tests
             Assert.Contains("return [2,4].indexOf", editor.Body);
 
             Assert.Equal(id, Save("Bài đã sửa " + key, id: id.ToString(), categories: "5"));
+            Assert.Equal("/Common/Message", Site.Member().Post("/them-tin-moi", "NewsID", id.ToString(), "post_title", "Thành viên sửa", "content", "x", "PostType", "1",
+                "dd", "1", "mm", "6", "yy", "2026", "hh", "8", "mn", "30", "publish", "1").Location);
             Assert.Contains("Bài đã sửa " + key, site.Get("/Common/NewsList?key=" + key).Text);
             Assert.Contains("return [5].indexOf", site.Get("/them-tin-moi?id=" + id).Body);
         }
