@@ -166,7 +166,8 @@ namespace CTV.caldaria.com.Controllers
                                 OrderType = News.SiteID;
                                 if (OrderType != 1)
                                 {
-                                    return RedirectToAction("Message", new { strMess = "Tin này không thuộc Caldaria.com!<br /><a href=\"http://cms.caldaria.com/ctv\">Quay về trang tạo tin mới</a>" });
+                                    ViewBag.Message = "Tin này không thuộc Caldaria.com!<br /><a href=\"http://cms.caldaria.com/ctv\">Quay về trang tạo tin mới</a>";
+                                    return View("Message");
                                 }
                                 ViewBag.Category = CMSNewsRepository.Current.GetCategoryByNewsID(NewsID);
                             }
@@ -964,7 +965,7 @@ namespace CTV.caldaria.com.Controllers
             }
             else
             {
-                ViewBag.Message = strMess;
+                ViewBag.Message = Server.HtmlEncode(strMess);
             }
 
             return View();

@@ -21,6 +21,7 @@ namespace Back.Tests
             Site member = Site.Member();
             Assert.Equal("/Common/Message", member.Get("/Common/NewsList").Location);
             Assert.Contains("Bạn không có quyền truy cập trang này!", member.Get("/Common/Message").Body);
+            Assert.Contains(">1 &lt; 2<", member.Get("/Common/Message?strMess=" + Uri.EscapeDataString("1 < 2")).Body);
         }
 
         [Fact]
