@@ -816,11 +816,11 @@ namespace CTV.caldaria.com.Controllers
             else if (title.Length > 60)
             {
                 flagCheck = 0;
-                sb.Append("<tr><td><b>Title meta</b></td><td>" + title + "</td><td><span class=\"unfinish\"></span> " + title.Length + " ký tự</td>");
+                sb.Append("<tr><td><b>Title meta</b></td><td>" + Server.HtmlEncode(title) + "</td><td><span class=\"unfinish\"></span> " + title.Length + " ký tự</td>");
             }
             else
             {
-                sb.Append("<tr><td><b>Title meta</b></td><td>" + title + "</td><td><span class=\"finish\"></span> " + title.Length + " ký tự</td>");
+                sb.Append("<tr><td><b>Title meta</b></td><td>" + Server.HtmlEncode(title) + "</td><td><span class=\"finish\"></span> " + title.Length + " ký tự</td>");
             }
 
             // description 
@@ -832,11 +832,11 @@ namespace CTV.caldaria.com.Controllers
             else if (description.Length > 160)
             {
                 flagCheck = 0;
-                sb.Append("<tr><td><b>Description meta</b></td><td>" + description + "</td><td><span class=\"unfinish\"></span> " + description.Length + " ký tự</td>");
+                sb.Append("<tr><td><b>Description meta</b></td><td>" + Server.HtmlEncode(description) + "</td><td><span class=\"unfinish\"></span> " + description.Length + " ký tự</td>");
             }
             else
             {
-                sb.Append("<tr><td><b>Description meta</b></td><td>" + description + "</td><td><span class=\"finish\"></span> " + description.Length + " ký tự</td>");
+                sb.Append("<tr><td><b>Description meta</b></td><td>" + Server.HtmlEncode(description) + "</td><td><span class=\"finish\"></span> " + description.Length + " ký tự</td>");
             }
 
             // keyword 
@@ -848,11 +848,11 @@ namespace CTV.caldaria.com.Controllers
             else if (keyword.Split(',').Length > 5)
             {
                 flagCheck = 0;
-                sb.Append("<tr><td><b>Keyword meta</b></td><td>" + keyword + "</td><td><span class=\"unfinish\"></span> " + keyword.Split(',').Length + " từ khóa</td>");
+                sb.Append("<tr><td><b>Keyword meta</b></td><td>" + Server.HtmlEncode(keyword) + "</td><td><span class=\"unfinish\"></span> " + keyword.Split(',').Length + " từ khóa</td>");
             }
             else
             {
-                sb.Append("<tr><td><b>Keyword meta</b></td><td>" + keyword + "</td><td><span class=\"finish\"></span> " + keyword.Split(',').Length + " từ khóa</td>");
+                sb.Append("<tr><td><b>Keyword meta</b></td><td>" + Server.HtmlEncode(keyword) + "</td><td><span class=\"finish\"></span> " + keyword.Split(',').Length + " từ khóa</td>");
             }
 
             // html 

@@ -22,6 +22,7 @@ namespace Back.Tests
             Reply check = CheckSEO("Tiêu đề", "Mô tả", "a,b", GoodHtml);
             Assert.Contains("Đạt chuẩn SEO", check.Text);
             Assert.Contains("<td><b>h2 heading</b></td><td>Tiêu đề</td>", check.Text);
+            Assert.Contains("<td>a &lt; b</td>", CheckSEO("a < b", "Mô tả", "a,b", GoodHtml).Body);
         }
 
         [Theory]
