@@ -1102,7 +1102,7 @@ namespace CTV.caldaria.com.Controllers
                 ViewBag.TotalPages = Pages;
             }
 
-            ViewBag.ActiveDate = "$('#cboCategory').val('" + (intCategoryId ?? -1) + "');$('#txtsearchkey').val('" + (strkw ?? "") + "');$('#datetimepicker').val('" + datefrom.Value.ToString("MM/dd/yyyy") + " - " + dateto.Value.ToString("MM/dd/yyyy") + "');";
+            ViewBag.ActiveDate = "$('#cboCategory').val('" + (intCategoryId ?? -1) + "');$('#txtsearchkey').val('" + HttpUtility.JavaScriptStringEncode(strkw ?? "") + "');$('#datetimepicker').val('" + datefrom.Value.ToString("MM/dd/yyyy") + " - " + dateto.Value.ToString("MM/dd/yyyy") + "');";
 
             return PartialView(lstNewsVideo);
         }
@@ -1553,7 +1553,7 @@ namespace CTV.caldaria.com.Controllers
                 ViewBag.TotalPages = Pages;
             }
 
-            ViewBag.ActiveDate = "$('#txtsearchkey').val('" + (strkw ?? "") + "');$('#datetimepicker').val('" + datefrom.Value.ToString("MM/dd/yyyy") + " - " + dateto.Value.ToString("MM/dd/yyyy") + "');";
+            ViewBag.ActiveDate = "$('#txtsearchkey').val('" + HttpUtility.JavaScriptStringEncode(strkw ?? "") + "');$('#datetimepicker').val('" + datefrom.Value.ToString("MM/dd/yyyy") + " - " + dateto.Value.ToString("MM/dd/yyyy") + "');";
 
             return PartialView(lstNewsPoll);
         }

@@ -24,6 +24,7 @@ namespace Back.Tests
             Save("b" + key);
             Assert.Equal(2, Regex.Matches(site.Get("/Common/Polls?strkw=" + key).Body, "return editPoll\\(").Count);
             Assert.Single(Regex.Matches(site.Get("/Common/Polls?strkw=b" + key).Body, "return editPoll\\("));
+            Assert.Contains("$('#txtsearchkey').val('AC\\\\DC')", site.Get("/Common/Polls?strkw=" + Uri.EscapeDataString("AC\\DC")).Body);
         }
 
         [Fact]

@@ -38,6 +38,7 @@ namespace Back.Tests
             Reply page = site.Get("/Common/Video?strkw=" + key);
             Assert.Equal(2, Regex.Matches(page.Body, "return editVideo\\(").Count);
             Assert.Contains("$('#txtsearchkey').val('" + key + "')", page.Body);
+            Assert.Contains("$('#txtsearchkey').val('AC\\\\DC')", site.Get("/Common/Video?strkw=" + Uri.EscapeDataString("AC\\DC")).Body);
             Reply category = site.Get("/Common/Video?intCategoryId=2&strkw=" + key);
             Assert.Contains("<td>Hai</td>", category.Text);
             Assert.DoesNotContain("<td>Một</td>", category.Text);
