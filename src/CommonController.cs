@@ -522,7 +522,7 @@ namespace CTV.caldaria.com.Controllers
                     ViewBag.token = Request["req"].ToString();
                     string reqquest = WebLibs.EncryptDecrypt.DecryptRijinDael(FromUrlSafe(Request["req"]), ConfigurationManager.AppSettings["PassKey"]);
                     string[] reqcuest = reqquest.Split('#');
-                    if (reqcuest.Length >= 1)
+                    if (reqcuest.Length > 1)
                     {
                         string address = reqcuest[0];
                         nextAction = reqcuest[1];
