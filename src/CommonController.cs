@@ -72,7 +72,7 @@ namespace CTV.caldaria.com.Controllers
 
         public ActionResult GetNewsList(int? page, string key)
         {
-            if (!MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
+            if (MemberHelper.Current.UserLogedIn == null || !MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
             { return PartialView(new List<NewsBO>()); }
             CRMCUSTOMER CurCustomer = MemberHelper.Current.UserLogedIn;
 
@@ -1071,7 +1071,7 @@ namespace CTV.caldaria.com.Controllers
         [HttpGet]
         public ActionResult VideoList(int? page, string strkw, int? intCategoryId, DateTime? datefrom, DateTime? dateto)
         {
-            if (!MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
+            if (MemberHelper.Current.UserLogedIn == null || !MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
             { return PartialView(new List<NewsVideoBO>()); }
             ViewBag.TotalRecords = 0;
 
@@ -1111,7 +1111,7 @@ namespace CTV.caldaria.com.Controllers
         [ValidateInput(false)]
         public ActionResult VideoList(FormCollection objForm, HttpPostedFileBase VideoImage)
         {
-            if (!MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
+            if (MemberHelper.Current.UserLogedIn == null || !MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
             {
                 Session["Error"] = "Bạn không có quyền chỉnh sửa video";
                 return RedirectToAction("Video");
@@ -1333,7 +1333,7 @@ namespace CTV.caldaria.com.Controllers
 
         public int DeleteVideo(int VideoID)
         {
-            if (!MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
+            if (MemberHelper.Current.UserLogedIn == null || !MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
             {
                 return 0;
             }
@@ -1355,7 +1355,7 @@ namespace CTV.caldaria.com.Controllers
             string VideoDescription, string VideoNews, string MetaTitle, string MetaKeyword, string MetaDescription,
             string Keyword, string ActivedDate)
         {
-            if (!MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
+            if (MemberHelper.Current.UserLogedIn == null || !MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
             {
                 return string.Empty;
             }
@@ -1523,7 +1523,7 @@ namespace CTV.caldaria.com.Controllers
         [HttpGet]
         public ActionResult PollsList(int? page, string strkw, DateTime? datefrom, DateTime? dateto)
         {
-            if (!MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
+            if (MemberHelper.Current.UserLogedIn == null || !MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
             { return PartialView(new List<NewsPollBO>()); }
             ViewBag.TotalRecords = 0;
 
@@ -1562,7 +1562,7 @@ namespace CTV.caldaria.com.Controllers
         [ValidateInput(false)]
         public ActionResult PollsList(FormCollection objForm)
         {
-            if (!MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
+            if (MemberHelper.Current.UserLogedIn == null || !MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
             {
                 Session["Error"] = "Bạn không có quyền chỉnh sửa poll";
                 return RedirectToAction("Polls");
@@ -1772,7 +1772,7 @@ namespace CTV.caldaria.com.Controllers
 
         public int DeletePoll(int PollID)
         {
-            if (!MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
+            if (MemberHelper.Current.UserLogedIn == null || !MasterDataHelper.Current.GetUserGroup(MemberHelper.Current.UserLogedIn.CUSTOMERID, (int)UserPermission.CTVNews))
             {
                 return 0;
             }
