@@ -153,7 +153,7 @@ namespace CTV.caldaria.com.Controllers
                         CRMCUSTOMER CurCustomer = MemberHelper.Current.UserLogedIn;
                         int NewsID = id ?? 0;
 
-                        int OrderType = 1;
+                        int SiteID = 1;
                         ViewBag.UserName = CurCustomer.CUSTOMERID.ToString();
                         ViewBag.NewsID = NewsID;
                         ViewBag.NoData = false;
@@ -163,8 +163,8 @@ namespace CTV.caldaria.com.Controllers
                             News = CMSNewsRepository.Current.LoadInfo(NewsID);
                             if (News != null)
                             {
-                                OrderType = News.SiteID;
-                                if (OrderType != 1)
+                                SiteID = News.SiteID;
+                                if (SiteID != 1)
                                 {
                                     ViewBag.Message = "Tin này không thuộc Caldaria.com!<br /><a href=\"http://cms.caldaria.com/ctv\">Quay về trang tạo tin mới</a>";
                                     return View("Message");
@@ -172,8 +172,8 @@ namespace CTV.caldaria.com.Controllers
                                 ViewBag.Category = CMSNewsRepository.Current.GetCategoryByNewsID(NewsID);
                             }
                         }
-                        ViewBag.SiteID = OrderType;
-                        ViewBag.HtmlCategory = CMSNewsRepository.Current.GenCategoryTree(OrderType);
+                        ViewBag.SiteID = SiteID;
+                        ViewBag.HtmlCategory = CMSNewsRepository.Current.GenCategoryTree(SiteID);
                         ViewBag.ListCategoryVideo = CMSNewsRepository.Current.GetListNewsVideoCategory();
 
                         return View(News);
@@ -202,14 +202,14 @@ namespace CTV.caldaria.com.Controllers
                         CRMCUSTOMER CurCustomer = MemberHelper.Current.UserLogedIn;
 
                         int NewsID = Convert.ToInt32("0" + objForm["NewsID"]);
-                        int OrderType = 1;
+                        int SiteID = 1;
                         int StoreID = 0;
 
                         NewsBO News = new NewsBO();
                         if (NewsID > 0)
                         {
                             News = CMSNewsRepository.Current.LoadInfo(NewsID);
-                            if (News.SiteID != OrderType)
+                            if (News.SiteID != SiteID)
                             {
                                 return RedirectToAction("New", "Common", new { id = NewsID });
                             }
@@ -220,7 +220,7 @@ namespace CTV.caldaria.com.Controllers
                             News.CreatedUser = CurCustomer.CUSTOMERID.ToString();
                             News.CreatedDate = DateTime.Now;
                             News.StoreID = StoreID;
-                            News.SiteID = OrderType;
+                            News.SiteID = SiteID;
                         }
 
                         if (draft != null)
@@ -246,8 +246,8 @@ namespace CTV.caldaria.com.Controllers
                                 if (href.Attributes["href"] != null && href.Attributes["rel"] == null)
                                 {
                                     if (
-                                      (!href.Attributes["href"].Value.ToLower().Contains("caldaria.com") && OrderType == 1) ||
-                                      (!href.Attributes["href"].Value.ToLower().Contains("nortezo.com") && OrderType == 2)
+                                      (!href.Attributes["href"].Value.ToLower().Contains("caldaria.com") && SiteID == 1) ||
+                                      (!href.Attributes["href"].Value.ToLower().Contains("nortezo.com") && SiteID == 2)
                                       )
                                     {
                                         strContent = strContent.Replace("href=\"" + href.Attributes["href"].Value, "rel=\"nofollow\" href=\"" + href.Attributes["href"].Value);
@@ -520,12 +520,12 @@ namespace CTV.caldaria.com.Controllers
                 if (!string.IsNullOrEmpty(Request["req"]))
                 {
                     ViewBag.token = Request["req"].ToString();
-                    string reqquest = WebLibs.EncryptDecrypt.DecryptRijinDael(FromUrlSafe(Request["req"]), ConfigurationManager.AppSettings["PassKey"]);
-                    string[] reqcuest = reqquest.Split('#');
-                    if (reqcuest.Length > 1)
+                    string strRequest = WebLibs.EncryptDecrypt.DecryptRijinDael(FromUrlSafe(Request["req"]), ConfigurationManager.AppSettings["PassKey"]);
+                    string[] arrRequest = strRequest.Split('#');
+                    if (arrRequest.Length > 1)
                     {
-                        string address = reqcuest[0];
-                        nextAction = reqcuest[1];
+                        string address = arrRequest[0];
+                        nextAction = arrRequest[1];
                         address = address.ToLower();
                         if (!string.IsNullOrEmpty(address))
                         {
@@ -667,16 +667,16 @@ namespace CTV.caldaria.com.Controllers
                 registerCheck = "-1";
                 return registerCheck;
             }
-            string strFistName = string.Empty;
+            string strFirstName = string.Empty;
             string strLastName = string.Empty;
             if (fullname.IndexOf(" ") > -1)
             {
-                strFistName = fullname.IndexOf(" ") > -1 ? fullname.Substring(fullname.LastIndexOf(" ") + 1) : "";
+                strFirstName = fullname.IndexOf(" ") > -1 ? fullname.Substring(fullname.LastIndexOf(" ") + 1) : "";
                 strLastName = fullname.IndexOf(" ") > -1 ? fullname.Substring(0, fullname.LastIndexOf(" ")) : "";
             }
             else
             {
-                strFistName = fullname;
+                strFirstName = fullname;
             }
             string strBirthday = string.Empty;
             string IP = string.Empty;
@@ -693,7 +693,7 @@ namespace CTV.caldaria.com.Controllers
             }
             else
             {
-                returnCheck = tgComService.CRM_CreateCustomer("", 2, 0, 0, false, true, strLastName , strFistName, Convert.ToInt32(gender), null, "", "", "", email, "", "", password, "");
+                returnCheck = tgComService.CRM_CreateCustomer("", 2, 0, 0, false, true, strLastName , strFirstName, Convert.ToInt32(gender), null, "", "", "", email, "", "", password, "");
             }
             if (returnCheck == -1)
             {
@@ -743,16 +743,16 @@ namespace CTV.caldaria.com.Controllers
             string fullname = f["txtname"].ToString();
             string email = f["txtemailpr"].ToString();
             string password = f["txtpassword"].ToString();
-            string strFistName = string.Empty;
+            string strFirstName = string.Empty;
             string strLastName = string.Empty;
             if (fullname.IndexOf(" ") > -1)
             {
-                strFistName = fullname.IndexOf(" ") > -1 ? fullname.Substring(fullname.LastIndexOf(" ") + 1) : "";
+                strFirstName = fullname.IndexOf(" ") > -1 ? fullname.Substring(fullname.LastIndexOf(" ") + 1) : "";
                 strLastName = fullname.IndexOf(" ") > -1 ? fullname.Substring(0, fullname.LastIndexOf(" ")) : "";
             }
             else
             {
-                strFistName = fullname;
+                strFirstName = fullname;
             }
             string strBirthday = string.Empty;
             string IP = string.Empty;
@@ -769,7 +769,7 @@ namespace CTV.caldaria.com.Controllers
             }
             else
             {
-                returnCheck = tgComService.CRM_CreateCustomer("", 2, 0, 0, false, true, strLastName, strFistName, 2, null, "", "", "", email, "", "", password, "");
+                returnCheck = tgComService.CRM_CreateCustomer("", 2, 0, 0, false, true, strLastName, strFirstName, 2, null, "", "", "", email, "", "", password, "");
             }
             if (returnCheck == -1)
             {
@@ -1721,25 +1721,25 @@ namespace CTV.caldaria.com.Controllers
         {
             StringBuilder strReturn = new StringBuilder();
 
-            NewsPollBO objVideo = CMSNewsRepository.Current.LoadNewsPollInfo(PollID);
-            if (objVideo != null && objVideo.PollID > 0)
+            NewsPollBO objPoll = CMSNewsRepository.Current.LoadNewsPollInfo(PollID);
+            if (objPoll != null && objPoll.PollID > 0)
             {
                 strReturn.Append("{\"i\":[");
-                strReturn.Append("\"" + Server.HtmlEncode(objVideo.Title) + "\"");
-                strReturn.Append(",\"" + objVideo.PollType + "\"");
-                strReturn.Append(",\"" + Server.HtmlEncode(objVideo.RepresentName1) + "\"");
-                strReturn.Append(",\"" + Server.HtmlEncode(objVideo.RepresentName2) + "\"");
-                if (!string.IsNullOrEmpty(objVideo.RepresentImage1))
+                strReturn.Append("\"" + Server.HtmlEncode(objPoll.Title) + "\"");
+                strReturn.Append(",\"" + objPoll.PollType + "\"");
+                strReturn.Append(",\"" + Server.HtmlEncode(objPoll.RepresentName1) + "\"");
+                strReturn.Append(",\"" + Server.HtmlEncode(objPoll.RepresentName2) + "\"");
+                if (!string.IsNullOrEmpty(objPoll.RepresentImage1))
                 {
-                    strReturn.Append(",\"" + ConfigHelper.GetString("News.ImageViewPath") + "/polls/" + objVideo.PollID + "/" + objVideo.RepresentImage1 + "\"");
+                    strReturn.Append(",\"" + ConfigHelper.GetString("News.ImageViewPath") + "/polls/" + objPoll.PollID + "/" + objPoll.RepresentImage1 + "\"");
                 }
                 else
                 {
                     strReturn.Append(",\"\"");
                 }
-                if (!string.IsNullOrEmpty(objVideo.RepresentImage2))
+                if (!string.IsNullOrEmpty(objPoll.RepresentImage2))
                 {
-                    strReturn.Append(",\"" + ConfigHelper.GetString("News.ImageViewPath") + "/polls/" + objVideo.PollID + "/" + objVideo.RepresentImage2 + "\"");
+                    strReturn.Append(",\"" + ConfigHelper.GetString("News.ImageViewPath") + "/polls/" + objPoll.PollID + "/" + objPoll.RepresentImage2 + "\"");
                 }
                 else
                 {
@@ -1747,23 +1747,23 @@ namespace CTV.caldaria.com.Controllers
                 }
 
                 // mpoll
-                if (!string.IsNullOrEmpty(objVideo.MRepresentImage1))
+                if (!string.IsNullOrEmpty(objPoll.MRepresentImage1))
                 {
-                    strReturn.Append(",\"" + ConfigHelper.GetString("News.ImageViewPath") + "/polls/" + objVideo.PollID + "/" + objVideo.MRepresentImage1 + "\"");
+                    strReturn.Append(",\"" + ConfigHelper.GetString("News.ImageViewPath") + "/polls/" + objPoll.PollID + "/" + objPoll.MRepresentImage1 + "\"");
                 }
                 else
                 {
                     strReturn.Append(",\"\"");
                 }
-                if (!string.IsNullOrEmpty(objVideo.MRepresentImage2))
+                if (!string.IsNullOrEmpty(objPoll.MRepresentImage2))
                 {
-                    strReturn.Append(",\"" + ConfigHelper.GetString("News.ImageViewPath") + "/polls/" + objVideo.PollID + "/" + objVideo.MRepresentImage2 + "\"");
+                    strReturn.Append(",\"" + ConfigHelper.GetString("News.ImageViewPath") + "/polls/" + objPoll.PollID + "/" + objPoll.MRepresentImage2 + "\"");
                 }
                 else
                 {
                     strReturn.Append(",\"\"");
                 }
-                strReturn.Append(",\"" + Server.HtmlEncode(objVideo.ShortDescription) + "\"");
+                strReturn.Append(",\"" + Server.HtmlEncode(objPoll.ShortDescription) + "\"");
                 strReturn.Append("]}");
             }
 
