@@ -471,11 +471,11 @@ namespace CTV.caldaria.com.Controllers
 
                 var request = service.Events.Insert(dayEvent, "primary");
                 request.SendNotifications = true;
-                Event createdEvent = request.Execute();
+                request.Execute();
             }
             catch (Exception objEx)
             {
-                WebLibs.SystemMessage objSystemMsg = new WebLibs.SystemMessage("Lỗi thêm sự kiện vào Google Calendar - CTV", "", objEx.Message);
+                new WebLibs.SystemMessage("Lỗi thêm sự kiện vào Google Calendar - CTV", "", objEx.Message);
             }
         }
 
@@ -513,19 +513,17 @@ namespace CTV.caldaria.com.Controllers
             }
             ViewBag.CountForumMember = countMem;
             int DisplayMember = 0;
-            string nextAction = string.Empty;
             string strAffiliateSSo = ConfigurationManager.AppSettings["SSODefaultReturn"];
             try
             {
                 if (!string.IsNullOrEmpty(Request["req"]))
                 {
-                    ViewBag.token = Request["req"].ToString();
+                    ViewBag.token = Request["req"];
                     string strRequest = WebLibs.EncryptDecrypt.DecryptRijinDael(FromUrlSafe(Request["req"]), ConfigurationManager.AppSettings["PassKey"]);
                     string[] arrRequest = strRequest.Split('#');
                     if (arrRequest.Length > 1)
                     {
                         string address = arrRequest[0];
-                        nextAction = arrRequest[1];
                         address = address.ToLower();
                         if (!string.IsNullOrEmpty(address))
                         {
@@ -585,7 +583,6 @@ namespace CTV.caldaria.com.Controllers
             System.Web.HttpContext.Current.Session[ConfigurationManager.AppSettings["UsrSessionName"]] = null;
             System.Web.HttpContext.Current.Session["UserCookieContainer"] = null;
             FormsAuthentication.SignOut();
-            var cookie = new FormsAuthenticationTicket(1, "login", DateTime.Now.AddDays(-1), DateTime.Now.AddDays(-1), false, "", FormsAuthentication.FormsCookiePath);
             Response.Cookies.Clear();
             FormsAuthentication.SignOut();
             Session.Abandon();
@@ -628,8 +625,7 @@ namespace CTV.caldaria.com.Controllers
             else if (Request.UrlReferrer != null && !string.IsNullOrEmpty(Request.UrlReferrer.ToString()))
             {
                 var RequestUri = EncryptQeryString(Request.UrlReferrer.ToString());
-                var replaceQuery = DecryptQueryString(RequestUri);
-                strRedir = replaceQuery;
+                strRedir = DecryptQueryString(RequestUri);
             }
             else
                 strRedir = "/";
@@ -660,7 +656,6 @@ namespace CTV.caldaria.com.Controllers
             long returnCheck = 0;
             CRMTGDDService tgComService = new CRMTGDDService();
             tgComService.Url = ConfigurationManager.AppSettings["CRM.WebService.URL"];
-            CRMCUSTOMER returnInfo = new CRMCUSTOMER();
 
             if (this.CheckExistEmail(email)) 
             { 
@@ -678,9 +673,6 @@ namespace CTV.caldaria.com.Controllers
             {
                 strFirstName = fullname;
             }
-            string strBirthday = string.Empty;
-            string IP = string.Empty;
-            returnString.Append(IP);
             if (string.IsNullOrEmpty(fullname))
             {
                 registerCheck = "-3";
@@ -739,7 +731,6 @@ namespace CTV.caldaria.com.Controllers
             long returnCheck = 0;
             CRMTGDDService tgComService = new CRMTGDDService();
             tgComService.Url = ConfigurationManager.AppSettings["CRM.WebService.URL"];
-            CRMCUSTOMER returnInfo = new CRMCUSTOMER();
             string fullname = f["txtname"].ToString();
             string email = f["txtemailpr"].ToString();
             string password = f["txtpassword"].ToString();
@@ -754,9 +745,6 @@ namespace CTV.caldaria.com.Controllers
             {
                 strFirstName = fullname;
             }
-            string strBirthday = string.Empty;
-            string IP = string.Empty;
-            returnString.Append(IP);
             if (string.IsNullOrEmpty(fullname))
             {
                 registerCheck = "-3";
@@ -902,11 +890,11 @@ namespace CTV.caldaria.com.Controllers
                             if (_node.Attributes["alt"] == null || string.IsNullOrEmpty(_node.Attributes["alt"].Value))
                             {
                                 flagCheck = 0;
-                                sb.Append("<tr><td><b>Image</b></td><td>" + _node.GetAttributeValue("src", null).ToString() + "</td><td><span class=\"unfinish\"></span></td>");
+                                sb.Append("<tr><td><b>Image</b></td><td>" + _node.GetAttributeValue("src", null) + "</td><td><span class=\"unfinish\"></span></td>");
                             }
                             else
                             {
-                                sb.Append("<tr><td><b>Image</b></td><td>" + _node.GetAttributeValue("src", null).ToString() + "</td><td>Alt: " + _node.Attributes["alt"].Value + "</span></td>");
+                                sb.Append("<tr><td><b>Image</b></td><td>" + _node.GetAttributeValue("src", null) + "</td><td>Alt: " + _node.Attributes["alt"].Value + "</span></td>");
                             }
                         }
                         else
@@ -984,8 +972,7 @@ namespace CTV.caldaria.com.Controllers
              content); // Additional data for the cookie
 
             // Step 2. Encrypt it
-            string cookieStr = FormsAuthentication.Encrypt(tkt);
-            return cookieStr;
+            return FormsAuthentication.Encrypt(tkt);
         }
 
         public string DecryptQueryString(string encryptedContent)
@@ -1466,7 +1453,7 @@ namespace CTV.caldaria.com.Controllers
                         }
                         catch (Exception exx)
                         {
-                            SystemMessage objMsg = new SystemMessage("Lỗi Resize hình đại diện mobile cho video tin tức CTV", "", exx.Message);
+                            new SystemMessage("Lỗi Resize hình đại diện mobile cho video tin tức CTV", "", exx.Message);
                         }
 
                         objVideo.THUMNAILImage = fileimg;
