@@ -961,7 +961,7 @@ namespace CTV.caldaria.com.Controllers
 
         public string EncryptQeryString(string content)
         {
-            // Step 1. Create the FormsAuthenticationTicket
+            // Create the FormsAuthenticationTicket
             FormsAuthenticationTicket tkt = new FormsAuthenticationTicket(
              1, // Version Number
              // Host Address
@@ -971,13 +971,13 @@ namespace CTV.caldaria.com.Controllers
              false, // not persistent cookie
              content); // Additional data for the cookie
 
-            // Step 2. Encrypt it
+            // Encrypt it
             return FormsAuthentication.Encrypt(tkt);
         }
 
         public string DecryptQueryString(string encryptedContent)
         {
-            // Step 1. Get the content back
+            // Get the content back
             FormsAuthenticationTicket tkt = FormsAuthentication.Decrypt(encryptedContent);
 
             // See if the ticket has expired
