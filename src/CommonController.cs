@@ -1159,8 +1159,7 @@ namespace CTV.caldaria.com.Controllers
             else
             {
                 objVideo.UpdatedUser = CurCustomer.CUSTOMERID.ToString();
-                bool bol = CMSNewsRepository.Current.UpdateNewsVideo(objVideo);
-                if (!bol)
+                if (!CMSNewsRepository.Current.UpdateNewsVideo(objVideo))
                 {
                     Session["Error"] = "Có lỗi xảy ra. Vui lòng thử lại sau";
                     return RedirectToAction("Video");
@@ -1203,7 +1202,7 @@ namespace CTV.caldaria.com.Controllers
                     Image imgPhoto = Image.FromFile(path);
                     int imgWidth = imgPhoto.Width;
                     int imgHeight = imgPhoto.Height;
-                    decimal ratio = (decimal)imgHeight / (decimal)imgWidth;
+                    decimal ratio = (decimal)imgHeight / imgWidth;
                     int newHeight = decimal.ToInt32(ratio * 300);
                     var bmp = new Bitmap(300, newHeight);
                     var gp = Graphics.FromImage(bmp);
@@ -1226,8 +1225,7 @@ namespace CTV.caldaria.com.Controllers
 
                 objVideo.THUMNAILImage = fileimg;
                 objVideo.UpdatedUser = CurCustomer.CUSTOMERID.ToString();
-                bool bol = CMSNewsRepository.Current.UpdateNewsVideo(objVideo);
-                if (!bol)
+                if (!CMSNewsRepository.Current.UpdateNewsVideo(objVideo))
                 {
                     Session["Error"] = "Lỗi cập nhật ảnh đại diện. Vui lòng thử lại sau";
                     return RedirectToAction("Video");
@@ -1257,8 +1255,7 @@ namespace CTV.caldaria.com.Controllers
                         objVideo.THUMNAILImage = (SEOHelper.GenSEOUrl(objVideo.Title) + ".jpg");
 
                         objVideo.UpdatedUser = CurCustomer.CUSTOMERID.ToString();
-                        bool bol = CMSNewsRepository.Current.UpdateNewsVideo(objVideo);
-                        if (!bol)
+                        if (!CMSNewsRepository.Current.UpdateNewsVideo(objVideo))
                         {
                             Session["Error"] = "Có lỗi cập nhật ảnh đại diện. Vui lòng thử lại sau";
                         }
@@ -1435,7 +1432,7 @@ namespace CTV.caldaria.com.Controllers
                             Image imgPhoto = Image.FromFile(path);
                             int imgWidth = imgPhoto.Width;
                             int imgHeight = imgPhoto.Height;
-                            decimal ratio = (decimal)imgHeight / (decimal)imgWidth;
+                            decimal ratio = (decimal)imgHeight / imgWidth;
                             int newHeight = decimal.ToInt32(ratio * 300);
                             var bmp = new Bitmap(300, newHeight);
                             var gp = Graphics.FromImage(bmp);
@@ -1467,8 +1464,7 @@ namespace CTV.caldaria.com.Controllers
                     }
 
                     objVideo.UpdatedUser = MemberHelper.Current.UserLogedIn.CUSTOMERID.ToString();
-                    bool bol = CMSNewsRepository.Current.UpdateNewsVideo(objVideo);
-                    if (!bol)
+                    if (!CMSNewsRepository.Current.UpdateNewsVideo(objVideo))
                     {
                         return string.Empty;
                     }
@@ -1690,8 +1686,7 @@ namespace CTV.caldaria.com.Controllers
             #endregion
 
             objPoll.UpdatedUser = CurCustomer.CUSTOMERID.ToString();
-            bool bol = CMSNewsRepository.Current.UpdateNewsPoll(objPoll);
-            if (!bol)
+            if (!CMSNewsRepository.Current.UpdateNewsPoll(objPoll))
             {
                 Session["Error"] = "Lỗi cập nhật. Vui lòng thử lại sau";
                 return RedirectToAction("Polls");
